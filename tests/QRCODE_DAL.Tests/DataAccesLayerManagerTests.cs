@@ -36,7 +36,7 @@ namespace QRCODE_DAL.Tests
                 "Nom" + badge, "Prenom" + badge, badge, division, regime, responsable, "S" + badge, "pwd" + badge);
         }
 
-        private static void AddSettings()
+        private static void AddDivisionRegimeResponsable()
         {
             Sql("INSERT INTO DIVISION VALUES ($1, $2)", 1, "Nord");
             Sql("INSERT INTO REGIME VALUES ($1, $2)", 2, "Interne");
@@ -46,7 +46,7 @@ namespace QRCODE_DAL.Tests
         [Fact]
         public void GetIndividuEligible_ListsTheRangeBoundsIncluded()
         {
-            AddSettings();
+            AddDivisionRegimeResponsable();
             foreach (var badge in new[] { 9, 10, 11, 12 })
                 AddIndividu(badge, 1, 2, 3);
 
@@ -61,7 +61,7 @@ namespace QRCODE_DAL.Tests
         [Fact]
         public void GetIndividuEligible_KeepsNoResponsable_DropsUnmatchedDivisionOrRegime()
         {
-            AddSettings();
+            AddDivisionRegimeResponsable();
             AddIndividu(20, 1, 2, 99);
             AddIndividu(21, 99, 2, 3);
             AddIndividu(22, 1, 99, 3);
